@@ -1,0 +1,60 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Xamarin.Forms;
+using Tricycle.Models;
+
+namespace Tricycle.UI.ViewModels
+{
+    /// <summary>
+    /// A size or aspect ratio preset row; its list always ends with one row with no name.
+    /// </summary>
+    public class PresetViewModel : ViewModelBase
+    {
+        public string Name { get => Get<string>(); set => Set(value); }
+        public string Width { get => Get<string>(); set => Set(value); }
+        public string Height { get => Get<string>(); set => Set(value); }
+        public Command RemoveCommand { get; private set; }
+
+        public static void Add(ObservableCollection<PresetViewModel> rows, string name, Dimensions dimensions)
+        {
+            var row = new PresetViewModel { Name = name };
+
+            if (name != null)
+            {
+                row.Width = dimensions.Width.ToString();
+                row.Height = dimensions.Height.ToString();
+            }
+
+            row.RemoveCommand = new Command(() =>
+            {
+                rows.Remove(row);
+                EndWithEmptyRow(rows);
+            });
+            row.PropertyChanged += (sender, args) => EndWithEmptyRow(rows);
+            rows.Add(row);
+        }
+
+        static void EndWithEmptyRow(ObservableCollection<PresetViewModel> rows)
+        {
+            if (!string.IsNullOrEmpty(rows.LastOrDefault()?.Name ?? "new"))
+            {
+                Add(rows, null, default);
+            }
+        }
+    }
+
+    public class TemplateViewModel
+    {
+        public TemplateViewModel(string name, Action<TemplateViewModel> remove)
+        {
+            Name = name;
+            NewName = name;
+            RemoveCommand = new Command(() => remove(this));
+        }
+
+        public string Name { get; }
+        public string NewName { get; set; }
+        public Command RemoveCommand { get; }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace Tricycle.UI.Views
+{
+    public class PlatformButton : ImageButton
+    {
+        public PlatformButton()
+        {
+            BackgroundColor = Color.Transparent;
+        }
+    }
+}

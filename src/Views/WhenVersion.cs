@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Xamarin.Forms;
+
+namespace Tricycle.UI.Views
+{
+    public enum VersionComparison
+    {
+        LessThan,
+        GreaterThanOrEqualTo
+    }
+
+    public class When
+    {
+        public VersionComparison Is { get; set; }
+        public string Version { get; set; }
+        public object Value { get; set; }
+    }
+
+    [ContentProperty(nameof(Versions))]
+    public class WhenVersion<T>
+    {
+        public T Default { get; set; }
+        public IList<When> Versions { get; } = new List<When>();
+
+        public static implicit operator T(WhenVersion<T> whenVersion)
+        {
+            var when = whenVersion.Versions.FirstOrDefault(w =>
+                (Environment.OSVersion.Version >= new Version(w.Version)) == (w.Is == VersionComparison.GreaterThanOrEqualTo));
+
+            if (when == null || when.Value is T)
+            {
+                return when == null ? whenVersion.Default : (T)when.Value;
+            }
+
+            var converter = typeof(T).GetCustomAttribute<TypeConverterAttribute>().ConverterTypeName;
+
+            return (T)((TypeConverter)Activator.CreateInstance(Type.GetType(converter))).ConvertFromInvariantString((string)when.Value);
+        }
+    }
+}

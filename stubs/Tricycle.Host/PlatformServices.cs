@@ -1,0 +1,49 @@
+// Stand-in for Xamarin.Forms' WPF platform, which is not served here: it runs actions inline, gives
+// no timers or native sizes, and lets the pages that the host shows appear, disappear and raise alerts.
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Tricycle.Host
+{
+    public class PlatformServices : IPlatformServices, ISystemResourcesProvider
+    {
+        public static void Init()
+        {
+            Device.PlatformServices = new PlatformServices();
+            DependencyService.Register<ISystemResourcesProvider, PlatformServices>();
+        }
+
+        /// <summary>
+        /// What the platform does when a page comes on screen: it renders it, so alerts go through.
+        /// </summary>
+        public static void Show(Page page)
+        {
+            ((IVisualElementController)page).IsPlatformEnabled = true;
+            page.SendAppearing();
+        }
+
+        public bool IsInvokeRequired => false;
+        public string RuntimePlatform => Device.WPF;
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public void BeginInvokeOnMainThread(Action action) => action();
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        public string GetHash(string input) => throw new NotSupportedException();
+        public string GetMD5Hash(string input) => throw new NotSupportedException();
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size == NamedSize.Micro ? 10 : 14;
+        public Color GetNamedColor(string name) => Color.Default;
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+        public Ticker CreateTicker() => throw new NotSupportedException();
+        public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public void OpenUriAction(Uri uri) => throw new NotSupportedException();
+        public void StartTimer(TimeSpan interval, Func<bool> callback) => throw new NotSupportedException();
+        public void QuitApplication() => throw new NotSupportedException();
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => throw new NotSupportedException();
+    }
+}
