@@ -1,7 +1,4 @@
-using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.IO;
 using System.IO.Abstractions;
 using SimpleInjector;
 using Tricycle.Globalization;
@@ -10,6 +7,7 @@ using Tricycle.Media;
 using Tricycle.Models;
 using Tricycle.Models.Config;
 using Tricycle.Models.Templates;
+using Tricycle.UI.ViewModels;
 using Tricycle.Utilities;
 
 namespace Tricycle.UI
@@ -37,6 +35,7 @@ namespace Tricycle.UI
             container.Register<ITranscodeCalculator, TranscodeCalculator>();
             container.Register<ILanguageService, LanguageService>();
             container.Register<IDevice, DeviceWrapper>();
+            container.Register<ConfigViewModel>();
 
             AppState.IocContainer = container;
             AppState.DefaultDestinationDirectory = Directory.Exists(videos)

@@ -1,4 +1,4 @@
-using System;
+using Xamarin.Forms;
 
 namespace Tricycle.UI
 {
@@ -36,5 +36,15 @@ namespace Tricycle.UI
         public void RaiseTemplateSaved(string name) => TemplateSaved?.Invoke(name);
         public void RaiseTemplateApplied(string name) => TemplateApplied?.Invoke(name);
         public void Alert(string title, string message) => AlertRaised?.Invoke(title, message);
+    }
+
+    public interface IDevice
+    {
+        void BeginInvokeOnMainThread(Action action);
+    }
+
+    public class DeviceWrapper : IDevice
+    {
+        public void BeginInvokeOnMainThread(Action action) => Device.BeginInvokeOnMainThread(action);
     }
 }

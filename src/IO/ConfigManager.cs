@@ -1,5 +1,6 @@
 using System.IO.Abstractions;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 
 namespace Tricycle.IO
 {
@@ -28,7 +29,7 @@ namespace Tricycle.IO
         public void Save(T config)
         {
             _fileSystem.Directory.CreateDirectory(_fileSystem.Path.GetDirectoryName(_userFileName));
-            _fileSystem.File.WriteAllText(_userFileName, JsonConvert.SerializeObject(Config = config, Formatting.Indented));
+            _fileSystem.File.WriteAllText(_userFileName, JsonConvert.SerializeObject(Config = config, Formatting.Indented, new StringEnumConverter()));
         }
     }
 }

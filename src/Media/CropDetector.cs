@@ -1,8 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using FFMpegCore;
 using Tricycle.IO;
 using Tricycle.Models;
@@ -36,16 +32,12 @@ namespace Tricycle.Media
 
                 lines.AddRange(await FFmpeg.Run(FFMpegArguments
                     .FromFileInput(mediaInfo.FileName, false, o => o.WithStartTime(seek))
-                    .OutputToNull(o => o.WithCustomArgument(
-                        $"-vf cropdetect={_configManager.Config.CropDetectOptions} -frames:v 10 -an -sn"))));
+                    .OutputToNull(o => o.WithCustomArgument($"-vf cropdetect={_configManager.Config.CropDetectOptions} -frames:v 10 -an -sn"))));
             }
 
             return Parse(lines, mediaInfo.Streams.OfType<VideoStreamInfo>().First().Dimensions);
         }
 
-        /// <summary>
-        /// The smallest area holding every crop that cropdetect printed; the whole picture when none.
-        /// </summary>
         public static CropParameters Parse(IEnumerable<string> lines, Dimensions dimensions)
         {
             var crops = lines.Select(l => Regex.Match(l, @"crop=(\d+):(\d+):(\d+):(\d+)"))

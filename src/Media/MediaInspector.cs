@@ -1,6 +1,3 @@
-using System;
-using System.Linq;
-using System.Threading.Tasks;
 using FFMpegCore;
 using Tricycle.Models;
 using Tricycle.Models.Media;
@@ -27,7 +24,7 @@ namespace Tricycle.Media
             {
                 analysis = await FFProbe.AnalyseAsync(fileName);
             }
-            catch (Exception)
+            catch
             {
                 return null;
             }
@@ -35,28 +32,23 @@ namespace Tricycle.Media
             return new MediaInfo
             {
                 FileName = fileName,
-                FormatName = analysis.Format.FormatName,
                 Duration = analysis.Duration,
-                Streams = analysis.VideoStreams.Select(s => new VideoStreamInfo
+                Streams = analysis.VideoStreams.Select(s => With(s, new VideoStreamInfo
                 {
                     Dimensions = new Dimensions(s.Width ?? 0, s.Height ?? 0),
                     IsHdr = s.ColorTransfer == "smpte2084" || s.ColorTransfer == "arib-std-b67"
-                }.With(s))
-                .Concat(analysis.AudioStreams.Select(s => new AudioStreamInfo { ChannelCount = s.Channels ?? 2 }.With(s)))
-                .Concat(analysis.SubtitleStreams.Select(s => new SubtitleStreamInfo
+                }))
+                .Concat(analysis.AudioStreams.Select(s => With(s, new AudioStreamInfo { ChannelCount = s.Channels ?? 2 })))
+                .Concat(analysis.SubtitleStreams.Select(s => With(s, new SubtitleStreamInfo
                 {
                     IsText = !ImageSubtitleFormats.Contains(s.CodecName),
                     IsForced = s.Disposition?.TryGetValue("forced", out var forced) == true && forced
-                }.With(s)))
-                .OrderBy(s => s.Index)
+                })))
                 .ToList()
             };
         }
-    }
 
-    static class StreamInfoExtensions
-    {
-        public static StreamInfo With(this StreamInfo info, MediaStream stream)
+        static StreamInfo With(MediaStream stream, StreamInfo info)
         {
             info.Index = stream.Index;
             info.FormatName = stream.CodecName;

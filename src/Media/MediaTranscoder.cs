@@ -1,8 +1,5 @@
-using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
-using System.Linq;
 using FFMpegCore;
 using Tricycle.IO;
 using Tricycle.Models;
@@ -42,13 +39,7 @@ namespace Tricycle.Media
         public void Start(TranscodeJob job)
         {
             var processor = FFMpegArguments
-                .FromFileInput(job.SourceInfo.FileName, false, o =>
-                {
-                    if (job.Subtitles?.ForcedOnly == true)
-                    {
-                        o.WithCustomArgument("-forced_subs_only 1");
-                    }
-                })
+                .FromFileInput(job.SourceInfo.FileName, false, o => o.WithCustomArgument(job.Subtitles?.ForcedOnly == true ? "-forced_subs_only 1" : null))
                 .OutputToFile(job.OutputFileName, true, o => o.WithCustomArgument(GetArguments(job, _configManager.Config)))
                 .NotifyOnPercentageProgress(p => StatusChanged?.Invoke(p / 100), job.SourceInfo.Duration)
                 .CancellableThrough(out _cancel);
@@ -58,7 +49,7 @@ namespace Tricycle.Media
             {
                 if (t.IsFaulted)
                 {
-                    Failed?.Invoke(t.Exception.GetBaseException().Message);
+                    Failed?.Invoke(t.Exception.GetBaseException().Message.Trim().Split('\n').Last().TrimEnd(')'));
                 }
                 else
                 {
@@ -73,73 +64,73 @@ namespace Tricycle.Media
         {
             var video = job.Video;
             var mp4 = job.Format == ContainerFormat.Mp4;
-            var args = new List<string> { $"-filter_complex \"{GetVideoFilter(job, config)}[v]\" -map [v]" };
+            var subtitles = job.Subtitles?.Soft == true ? job.Subtitles.Source : null;
 
-            args.Add(video.Format == VideoFormat.Hevc
-                ? $"-c:v libx265 -preset {config.X265Preset}" + (mp4 ? $" -tag:v {config.HevcTag}" : string.Empty)
-                : $"-c:v libx264 -preset {config.X264Preset}");
-            args.Add("-crf " + video.Quality.ToString("0.##", CultureInfo.InvariantCulture));
-            args.Add(video.Hdr
-                ? "-pix_fmt yuv420p10le -color_primaries bt2020 -color_trc smpte2084 -colorspace bt2020nc"
-                : "-pix_fmt yuv420p");
-
-            for (int i = 0; i < job.Audio.Count; i++)
-            {
-                var audio = job.Audio[i];
-                var codec = audio.Format == AudioFormat.Ac3 ? config.Ac3Codec : config.AacCodec;
-
-                args.Add($"-map 0:{audio.Source.Index} -c:a:{i} {codec} -ac:a:{i} {(int)audio.Mixdown}");
-            }
-
-            if (job.Subtitles?.Soft == true)
-            {
-                var source = job.Subtitles.Source;
-
-                args.Add($"-map 0:{source.Index} -c:s " + (mp4 ? "mov_text" : source.IsText ? "srt" : "copy"));
-            }
-
-            args.Add(mp4 ? "-f mp4" : "-f matroska");
-            return string.Join(" ", args);
+            return $"-filter_complex \"{GetVideoFilter(job, config)}[v]\" -map [v] "
+                + (video.Format == VideoFormat.Hevc
+                    ? $"-c:v libx265 -preset {config.X265Preset}" + (mp4 ? $" -tag:v {config.HevcTag}" : null)
+                    : $"-c:v libx264 -preset {config.X264Preset}")
+                + $" -crf {video.Quality.ToString("0.##", CultureInfo.InvariantCulture)} -pix_fmt "
+                + (video.Hdr ? "yuv420p10le -color_primaries bt2020 -color_trc smpte2084 -colorspace bt2020nc" : "yuv420p")
+                + string.Concat(job.Audio.Select((audio, i) => $" -map 0:{audio.Source.Index} -c:a:{i} " +
+                    $"{(audio.Format == AudioFormat.Ac3 ? config.Ac3Codec : config.AacCodec)} -ac:a:{i} {(int)audio.Mixdown}"))
+                + (subtitles == null ? null : $" -map 0:{subtitles.Index} -c:s " + (mp4 ? "mov_text" : subtitles.IsText ? "srt" : "copy"))
+                + (mp4 ? " -f mp4" : " -f matroska");
         }
 
-        /// <summary>
-        /// The filter graph from the source's video stream: deinterlace, image subtitles, crop, scale,
-        /// denoise, tonemap, then text subtitles, so that they are drawn at the output's size.
-        /// </summary>
+        // Image subtitles go on before the crop, where they were placed; text ones after the scale.
         public static string GetVideoFilter(TranscodeJob job, FFmpegConfig config)
         {
             var video = job.Video;
             var subtitles = job.Subtitles?.Soft == false ? job.Subtitles.Source : null;
-            var filters = new List<string> { $"crop={video.Crop}" };
+            var index = job.SourceInfo.Streams.OfType<SubtitleStreamInfo>().ToList().IndexOf(subtitles);
+            var input = $"[0:{video.Source.Index}]" + (video.Deinterlace ? $"bwdif={config.DeinterlaceOptions}," : null);
+            var filters = $"crop={video.Crop}"
+                + (video.ScaledDimensions is Dimensions size ? $",scale={size.Width}:{size.Height}" : null)
+                + (video.Denoise ? ",hqdn3d=" + config.DenoiseOptions : null)
+                + (video.Tonemap ? ",zscale=t=linear:npl=100,format=gbrpf32le,zscale=p=bt709," +
+                                   $"tonemap={config.TonemapOptions},zscale=t=bt709:m=bt709:r=tv,format=yuv420p" : null)
+                + (subtitles?.IsText == true ? $",subtitles=f='{job.SourceInfo.FileName}':si={index}" : null);
 
-            if (video.ScaledDimensions is Dimensions size)
-            {
-                filters.Add($"scale={size.Width}:{size.Height}");
-            }
+            return subtitles?.IsText == false ? $"{input}null[i];[i][0:{subtitles.Index}]overlay,{filters}" : input + filters;
+        }
+    }
 
-            if (video.Denoise)
-            {
-                filters.Add("hqdn3d=" + config.DenoiseOptions);
-            }
+    public interface IPreviewImageGenerator
+    {
+        Task<string> Generate(TranscodeJob job);
+    }
 
-            if (video.Tonemap)
-            {
-                filters.Add("zscale=t=linear:npl=100,format=gbrpf32le,zscale=p=bt709," +
-                            $"tonemap={config.TonemapOptions},zscale=t=bt709:m=bt709:r=tv,format=yuv420p");
-            }
+    public class PreviewImageGenerator : IPreviewImageGenerator
+    {
+        readonly IConfigManager<FFmpegConfig> _configManager;
 
-            if (subtitles?.IsText == true)
-            {
-                var index = job.SourceInfo.Streams.OfType<SubtitleStreamInfo>().ToList().IndexOf(subtitles);
+        public PreviewImageGenerator(IConfigManager<FFmpegConfig> configManager)
+        {
+            _configManager = configManager;
+        }
 
-                filters.Add($"subtitles=f='{job.SourceInfo.FileName}':si={index}");
-            }
+        public async Task<string> Generate(TranscodeJob job)
+        {
+            var fileName = Path.Combine(Path.GetTempPath(), $"tricycle-{Guid.NewGuid()}.png");
 
-            var deinterlace = video.Deinterlace ? $"bwdif={config.DeinterlaceOptions}," : string.Empty;
+            await FFmpeg.Run(FFMpegArguments
+                .FromFileInput(job.SourceInfo.FileName, false, o => o.WithStartTime(TimeSpan.FromTicks(job.SourceInfo.Duration.Ticks / 2)))
+                .OutputToFile(fileName, true, o => o.WithCustomArgument(
+                    $"-filter_complex \"{MediaTranscoder.GetVideoFilter(job, _configManager.Config)}[v]\" -map [v] -frames:v 1")));
+            return fileName;
+        }
+    }
 
-            return subtitles?.IsText == false
-                ? $"[0:{video.Source.Index}]{deinterlace}null[i];[i][0:{subtitles.Index}]overlay,{string.Join(",", filters)}"
-                : $"[0:{video.Source.Index}]{deinterlace}{string.Join(",", filters)}";
+    static class FFmpeg
+    {
+        public static async Task<IList<string>> Run(FFMpegArgumentProcessor processor)
+        {
+            var lines = new List<string>();
+
+            Trace.WriteLine("ffmpeg " + processor.Arguments);
+            await processor.NotifyOnStandardError(lines.Add).ProcessAsynchronously(false);
+            return lines;
         }
     }
 }

@@ -10,8 +10,6 @@ namespace Tricycle.Models
 
         public int Width { get; set; }
         public int Height { get; set; }
-
-        public override string ToString() => $"{Width}x{Height}";
     }
 
     public struct CropParameters

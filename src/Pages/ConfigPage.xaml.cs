@@ -1,9 +1,5 @@
-using System.Collections.Generic;
 using Xamarin.Forms;
-using Tricycle.IO;
 using Tricycle.Models;
-using Tricycle.Models.Config;
-using Tricycle.Models.Templates;
 using Tricycle.UI.ViewModels;
 
 namespace Tricycle.UI.Pages
@@ -18,12 +14,7 @@ namespace Tricycle.UI.Pages
             InitializeComponent();
 
             _appManager = appManager;
-            _viewModel = new ConfigViewModel(
-                AppState.IocContainer.GetInstance<IConfigManager<TricycleConfig>>(),
-                AppState.IocContainer.GetInstance<IConfigManager<FFmpegConfig>>(),
-                AppState.IocContainer.GetInstance<IConfigManager<Dictionary<string, JobTemplate>>>(),
-                AppState.IocContainer.GetInstance<IFolderBrowser>());
-            BindingContext = _viewModel;
+            BindingContext = _viewModel = AppState.IocContainer.GetInstance<ConfigViewModel>();
         }
 
         protected override bool OnBackButtonPressed()

@@ -1,4 +1,3 @@
-using System;
 using Tricycle.Models;
 
 namespace Tricycle.Utilities

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using Tricycle.Models;
 using Tricycle.Models.Media;
 
@@ -9,11 +6,7 @@ namespace Tricycle.UI.ViewModels
     public class AudioOutputViewModel : ViewModelBase
     {
         static readonly ListItem[] Mixdowns =
-        {
-            new ListItem("Mono", AudioMixdown.Mono),
-            new ListItem("Stereo", AudioMixdown.Stereo),
-            new ListItem("Surround 5.1", AudioMixdown.Surround5dot1)
-        };
+            { new ListItem("Mono", AudioMixdown.Mono), new ListItem("Stereo", AudioMixdown.Stereo), new ListItem("Surround 5.1", AudioMixdown.Surround5dot1) };
 
         public AudioOutputViewModel(IList<ListItem> trackOptions)
         {

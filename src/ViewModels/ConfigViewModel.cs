@@ -1,7 +1,4 @@
-using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using Xamarin.Forms;
 using Tricycle.IO;
 using Tricycle.Models;
@@ -12,8 +9,7 @@ namespace Tricycle.UI.ViewModels
 {
     public class ConfigViewModel : ViewModelBase
     {
-        static readonly string[] Presets =
-            { "ultrafast", "superfast", "veryfast", "faster", "fast", "medium", "slow", "slower", "veryslow", "placebo" };
+        static readonly string[] Presets = "ultrafast superfast veryfast faster fast medium slow slower veryslow placebo".Split(' ');
 
         readonly IConfigManager<TricycleConfig> _tricycleConfigManager;
         readonly IConfigManager<FFmpegConfig> _ffmpegConfigManager;
@@ -32,26 +28,14 @@ namespace Tricycle.UI.ViewModels
             _config = tricycleConfigManager.Config;
             _ffmpegConfig = ffmpegConfigManager.Config;
 
-            DestinationBrowseCommand = new Command(async () =>
-            {
-                var directory = await folderBrowser.Browse(DestinationDirectory);
-
-                if (directory != null)
-                {
-                    DestinationDirectory = directory;
-                }
-            });
+            DestinationBrowseCommand = new Command(async () => DestinationDirectory = await folderBrowser.Browse(DestinationDirectory) ?? DestinationDirectory);
             DestinationDirectoryModeOptions = GetOptions<DestinationDirectoryMode>();
             DeinterlaceSwitchOptions = GetOptions<SmartSwitchOption>();
             X264PresetOptions = X265PresetOptions = Presets.Select(p => new ListItem(p, p)).ToList();
             SizePresets = GetPresets(_config.SizePresets);
             AspectRatioPresets = GetPresets(_config.AspectRatioPresets);
-            Templates = new ObservableCollection<TemplateViewModel>();
-
-            foreach (var name in templateManager.Config.Keys)
-            {
-                Templates.Add(new TemplateViewModel(name, t => Templates.Remove(t)));
-            }
+            Templates = new ObservableCollection<TemplateViewModel>(
+                templateManager.Config.Keys.Select(name => new TemplateViewModel(name, t => Templates.Remove(t))));
         }
 
         public bool AlertOnCompletion { get => _config.AlertOnCompletion; set => _config.AlertOnCompletion = value; }
@@ -62,26 +46,10 @@ namespace Tricycle.UI.ViewModels
         public int SizeDivisor { get => _config.SizeDivisor; set => _config.SizeDivisor = value; }
         public QualityScale AvcQualityScale => _config.QualityScales[VideoFormat.Avc];
         public QualityScale HevcQualityScale => _config.QualityScales[VideoFormat.Hevc];
-
-        public string Mp4FileExtension
-        {
-            get => _config.DefaultFileExtensions[ContainerFormat.Mp4];
-            set => _config.DefaultFileExtensions[ContainerFormat.Mp4] = value;
-        }
-
-        public string MkvFileExtension
-        {
-            get => _config.DefaultFileExtensions[ContainerFormat.Mkv];
-            set => _config.DefaultFileExtensions[ContainerFormat.Mkv] = value;
-        }
-
+        public string Mp4FileExtension { get => _config.DefaultFileExtensions[ContainerFormat.Mp4]; set => _config.DefaultFileExtensions[ContainerFormat.Mp4] = value; }
+        public string MkvFileExtension { get => _config.DefaultFileExtensions[ContainerFormat.Mkv]; set => _config.DefaultFileExtensions[ContainerFormat.Mkv] = value; }
         public IList<ListItem> DestinationDirectoryModeOptions { get; }
-
-        public ListItem SelectedDestinationDirectoryMode
-        {
-            get => Find(DestinationDirectoryModeOptions, _config.DestinationDirectoryMode);
-            set => _config.DestinationDirectoryMode = (DestinationDirectoryMode)value.Value;
-        }
+        public ListItem SelectedDestinationDirectoryMode { get => Find(DestinationDirectoryModeOptions, _config.DestinationDirectoryMode); set => _config.DestinationDirectoryMode = (DestinationDirectoryMode)value.Value; }
 
         public string DestinationDirectory
         {
@@ -96,30 +64,13 @@ namespace Tricycle.UI.ViewModels
         public Command DestinationBrowseCommand { get; }
         public ObservableCollection<TemplateViewModel> Templates { get; }
         public IList<ListItem> DeinterlaceSwitchOptions { get; }
-
-        public ListItem SelectedDeinterlaceSwitchOption
-        {
-            get => Find(DeinterlaceSwitchOptions, _config.Deinterlace);
-            set => _config.Deinterlace = (SmartSwitchOption)value.Value;
-        }
-
+        public ListItem SelectedDeinterlaceSwitchOption { get => Find(DeinterlaceSwitchOptions, _config.Deinterlace); set => _config.Deinterlace = (SmartSwitchOption)value.Value; }
         public ObservableCollection<PresetViewModel> SizePresets { get; }
         public ObservableCollection<PresetViewModel> AspectRatioPresets { get; }
         public IList<ListItem> X264PresetOptions { get; }
         public IList<ListItem> X265PresetOptions { get; }
-
-        public ListItem SelectedX264Preset
-        {
-            get => Find(X264PresetOptions, _ffmpegConfig.X264Preset);
-            set => _ffmpegConfig.X264Preset = value.Name;
-        }
-
-        public ListItem SelectedX265Preset
-        {
-            get => Find(X265PresetOptions, _ffmpegConfig.X265Preset);
-            set => _ffmpegConfig.X265Preset = value.Name;
-        }
-
+        public ListItem SelectedX264Preset { get => Find(X264PresetOptions, _ffmpegConfig.X264Preset); set => _ffmpegConfig.X264Preset = value.Name; }
+        public ListItem SelectedX265Preset { get => Find(X265PresetOptions, _ffmpegConfig.X265Preset); set => _ffmpegConfig.X265Preset = value.Name; }
         public string HevcTag { get => _ffmpegConfig.HevcTag; set => _ffmpegConfig.HevcTag = value; }
         public string AacCodec { get => _ffmpegConfig.AacCodec; set => _ffmpegConfig.AacCodec = value; }
         public string Ac3Codec { get => _ffmpegConfig.Ac3Codec; set => _ffmpegConfig.Ac3Codec = value; }

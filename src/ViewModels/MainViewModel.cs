@@ -1,10 +1,6 @@
-using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.IO;
 using System.IO.Abstractions;
-using System.Linq;
-using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
 using Tricycle.Globalization;
 using Tricycle.IO;
@@ -20,9 +16,6 @@ namespace Tricycle.UI.ViewModels
 {
     public class MainViewModel : ViewModelBase
     {
-        const string START_IMAGE = "Images/start.png";
-        const string STOP_IMAGE = "Images/stop.png";
-
         static readonly ListItem AutomaticCrop = new ListItem("Automatic");
         static readonly ListItem ManualCrop = new ListItem("Manual");
 
@@ -79,19 +72,16 @@ namespace Tricycle.UI.ViewModels
             _defaultDestinationDirectory = defaultDestinationDirectory;
 
             SourceSelectCommand = new Command(async () => await SelectSource(), () => !_isRunning);
-            DestinationSelectCommand = new Command(async () => await SelectDestination(), () => _sourceInfo != null && !_isRunning);
+            DestinationSelectCommand = new Command(async () => DestinationName = await _fileBrowser.BrowseToSave(DestinationName) ?? DestinationName,
+                                                   () => _sourceInfo != null && !_isRunning);
             StartCommand = new Command(ToggleRunning, () => _sourceInfo != null);
             PreviewCommand = new Command(() => _appManager.RaiseModalOpened(Modal.Preview), () => _sourceInfo != null && !_isRunning);
-            StartImageSource = START_IMAGE;
-            QualityMax = 1;
+            StartImageSource = "Images/start.png";
             Quality = 0.5;
             QualityStepCount = QualityScale.StepCount;
 
-            _mediaTranscoder.StatusChanged += progress => _device.BeginInvokeOnMainThread(() =>
-            {
-                Progress = progress;
-                Status = $"Transcoding ({progress:P0})";
-            });
+            _mediaTranscoder.StatusChanged += progress =>
+                _device.BeginInvokeOnMainThread(() => (Progress, Status) = (progress, $"Transcoding ({progress:P0})"));
             _mediaTranscoder.Completed += () => OnTranscodeEnded(null);
             _mediaTranscoder.Failed += OnTranscodeEnded;
             _appManager.TemplateSaved += SaveTemplate;
@@ -140,8 +130,8 @@ namespace Tricycle.UI.ViewModels
         public bool IsVideoConfigEnabled { get => Get<bool>(); set => Set(value); }
         public bool IsContainerFormatEnabled { get => Get<bool>(); set => Set(value); }
         public IList<ListItem> VideoFormatOptions { get => Get<IList<ListItem>>(); set => Set(value); }
-        public double QualityMin { get => Get<double>(); set => Set(value); }
-        public double QualityMax { get => Get<double>(); set => Set(value); }
+        public double QualityMin { get; }
+        public double QualityMax { get; } = 1;
         public double Quality { get => Get<double>(); set => Set(value); }
         public int QualityStepCount { get => Get<int>(); set => Set(value); }
         public bool IsHdrEnabled { get => Get<bool>(); set => Set(value); }
@@ -267,7 +257,7 @@ namespace Tricycle.UI.ViewModels
 
             _sourceInfo = info;
             _hasBars = loaded && !_detectedCrop.Size.Equals(dimensions);
-            _audioTrackOptions = GetTrackOptions<AudioStreamInfo>(s => $"{s.ChannelCount} ch");
+            _audioTrackOptions = GetTrackOptions<AudioStreamInfo>(s => $" ({s.ChannelCount} ch)");
             IsSourceInfoVisible = loaded;
             SourceName = info?.FileName;
             SourceDuration = info?.Duration.ToString(@"h\:mm\:ss");
@@ -276,7 +266,7 @@ namespace Tricycle.UI.ViewModels
             VideoFormatOptions = loaded ? new[] { new ListItem("AVC", VideoFormat.Avc), new ListItem("HEVC", VideoFormat.Hevc) } : null;
             CropOptions = loaded ? new[] { AutomaticCrop, ManualCrop } : null;
             ContainerFormatOptions = loaded ? new[] { new ListItem("MP4", ContainerFormat.Mp4), new ListItem("MKV", ContainerFormat.Mkv) } : null;
-            SubtitleOptions = GetTrackOptions<SubtitleStreamInfo>(s => s.IsForced ? "Forced" : null);
+            SubtitleOptions = GetTrackOptions<SubtitleStreamInfo>(s => s.IsForced ? " (Forced)" : null);
             AudioOutputs = new ObservableCollection<AudioOutputViewModel>();
             IsAudioOutputsVisible = loaded;
             SelectedVideoFormat = Select(VideoFormatOptions, SelectedVideoFormat?.Name);
@@ -361,24 +351,9 @@ namespace Tricycle.UI.ViewModels
         IList<ListItem> GetTrackOptions<T>(Func<T, string> getDetail) where T : StreamInfo => _sourceInfo == null
             ? null
             : new[] { new ListItem("None") }
-                .Concat(_sourceInfo.Streams.OfType<T>().Select((s, i) =>
-                {
-                    var detail = getDetail(s);
-                    var language = _languageService.GetName(s.Language) ?? "Unknown";
-
-                    return new ListItem($"{i + 1}: {language} {s.FormatName.ToUpperInvariant()}" + (detail == null ? null : $" ({detail})"), s);
-                }))
+                .Concat(_sourceInfo.Streams.OfType<T>().Select((s, i) => new ListItem(
+                    $"{i + 1}: {_languageService.GetName(s.Language) ?? "Unknown"} {s.FormatName.ToUpperInvariant()}{getDetail(s)}", s)))
                 .ToList();
-
-        async Task SelectDestination()
-        {
-            var fileName = await _fileBrowser.BrowseToSave(DestinationName);
-
-            if (fileName != null)
-            {
-                DestinationName = fileName;
-            }
-        }
 
         void ToggleRunning()
         {
@@ -391,7 +366,7 @@ namespace Tricycle.UI.ViewModels
 
             _job = GetTranscodeJob();
             _isRunning = true;
-            StartImageSource = STOP_IMAGE;
+            StartImageSource = "Images/stop.png";
             IsSpinnerVisible = true;
             Progress = 0;
             Status = "Transcoding...";
@@ -404,7 +379,7 @@ namespace Tricycle.UI.ViewModels
             var stopped = _isStopping;
 
             _isRunning = _isStopping = false;
-            StartImageSource = START_IMAGE;
+            StartImageSource = "Images/start.png";
             IsSpinnerVisible = false;
             UpdateEnabled();
 
@@ -437,31 +412,11 @@ namespace Tricycle.UI.ViewModels
 
         void SaveTemplate(string name)
         {
-            if (_sourceInfo == null)
+            if (_sourceInfo != null)
             {
-                return;
+                _templateManager.Config[name] = JObject.FromObject(this).ToObject<JobTemplate>();
+                _templateManager.Save(_templateManager.Config);
             }
-
-            var templates = _templateManager.Config;
-
-            templates[name] = new JobTemplate
-            {
-                ContainerFormat = SelectedContainerFormat.Name,
-                VideoFormat = SelectedVideoFormat.Name,
-                Quality = Quality,
-                Hdr = IsHdrChecked,
-                Size = SelectedSize.Name,
-                CropOption = SelectedCropOption.Name,
-                RemoveBars = IsAutocropChecked,
-                AspectRatio = SelectedAspectRatio.Name,
-                ManualCrop = new[] { CropTop, CropBottom, CropLeft, CropRight },
-                Denoise = IsDenoiseChecked,
-                ForcedSubtitlesOnly = IsForcedSubtitlesChecked,
-                AudioOutputs = AudioOutputs.Where(o => o.SelectedTrack.Value != null)
-                                           .Select(o => new AudioTemplate { Format = o.SelectedFormat.Name, Mixdown = o.SelectedMixdown.Name })
-                                           .ToList()
-            };
-            _templateManager.Save(templates);
         }
 
         void ApplyTemplate(string name)
@@ -471,25 +426,25 @@ namespace Tricycle.UI.ViewModels
                 return;
             }
 
-            SelectedContainerFormat = Select(ContainerFormatOptions, template.ContainerFormat);
-            SelectedVideoFormat = Select(VideoFormatOptions, template.VideoFormat);
+            SelectedContainerFormat = Select(ContainerFormatOptions, template.SelectedContainerFormat);
+            SelectedVideoFormat = Select(VideoFormatOptions, template.SelectedVideoFormat);
             Quality = template.Quality;
-            IsHdrChecked = template.Hdr && IsHdrEnabled;
-            SelectedSize = Select(SizeOptions, template.Size);
-            SelectedCropOption = Select(CropOptions, template.CropOption);
-            IsAutocropChecked = template.RemoveBars && IsAutocropEnabled;
-            SelectedAspectRatio = Select(AspectRatioOptions, template.AspectRatio);
-            CropTop = template.ManualCrop[0];
-            CropBottom = template.ManualCrop[1];
-            CropLeft = template.ManualCrop[2];
-            CropRight = template.ManualCrop[3];
-            IsDenoiseChecked = template.Denoise;
-            IsForcedSubtitlesChecked = template.ForcedSubtitlesOnly && IsForcedSubtitlesEnabled;
+            IsHdrChecked = template.IsHdrChecked && IsHdrEnabled;
+            SelectedSize = Select(SizeOptions, template.SelectedSize);
+            SelectedCropOption = Select(CropOptions, template.SelectedCropOption);
+            IsAutocropChecked = template.IsAutocropChecked && IsAutocropEnabled;
+            SelectedAspectRatio = Select(AspectRatioOptions, template.SelectedAspectRatio);
+            CropTop = template.CropTop;
+            CropBottom = template.CropBottom;
+            CropLeft = template.CropLeft;
+            CropRight = template.CropRight;
+            IsDenoiseChecked = template.IsDenoiseChecked;
+            IsForcedSubtitlesChecked = template.IsForcedSubtitlesChecked && IsForcedSubtitlesEnabled;
 
             foreach (var (output, audio) in AudioOutputs.Zip(template.AudioOutputs, (o, a) => (o, a)))
             {
-                output.SelectedFormat = Select(output.FormatOptions, audio.Format);
-                output.SelectedMixdown = Select(output.MixdownOptions, audio.Mixdown);
+                output.SelectedFormat = Select(output.FormatOptions, audio.SelectedFormat);
+                output.SelectedMixdown = Select(output.MixdownOptions, audio.SelectedMixdown);
             }
         }
 

@@ -1,14 +1,9 @@
-using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 using Xamarin.Forms;
 using Tricycle.Models;
 
 namespace Tricycle.UI.ViewModels
 {
-    /// <summary>
-    /// A size or aspect ratio preset row; its list always ends with one row with no name.
-    /// </summary>
     public class PresetViewModel : ViewModelBase
     {
         public string Name { get => Get<string>(); set => Set(value); }
@@ -18,13 +13,7 @@ namespace Tricycle.UI.ViewModels
 
         public static void Add(ObservableCollection<PresetViewModel> rows, string name, Dimensions dimensions)
         {
-            var row = new PresetViewModel { Name = name };
-
-            if (name != null)
-            {
-                row.Width = dimensions.Width.ToString();
-                row.Height = dimensions.Height.ToString();
-            }
+            var row = new PresetViewModel { Name = name, Width = name == null ? null : $"{dimensions.Width}", Height = name == null ? null : $"{dimensions.Height}" };
 
             row.RemoveCommand = new Command(() =>
             {
@@ -37,7 +26,7 @@ namespace Tricycle.UI.ViewModels
 
         static void EndWithEmptyRow(ObservableCollection<PresetViewModel> rows)
         {
-            if (!string.IsNullOrEmpty(rows.LastOrDefault()?.Name ?? "new"))
+            if (rows.Count == 0 || !string.IsNullOrEmpty(rows.Last().Name))
             {
                 Add(rows, null, default);
             }

@@ -1,4 +1,3 @@
-using System.Threading.Tasks;
 using Tricycle.Media;
 using Tricycle.Models.Jobs;
 
@@ -8,17 +7,9 @@ namespace Tricycle.UI.ViewModels
     {
         public PreviewViewModel(IPreviewImageGenerator imageGenerator, TranscodeJob job)
         {
-            IsSpinnerVisible = true;
-            _ = Generate(imageGenerator, job);
+            imageGenerator.Generate(job).ContinueWith(t => ImageFileName = t.Result);
         }
 
-        public bool IsSpinnerVisible { get => Get<bool>(); set => Set(value); }
         public string ImageFileName { get => Get<string>(); set => Set(value); }
-
-        async Task Generate(IPreviewImageGenerator imageGenerator, TranscodeJob job)
-        {
-            ImageFileName = await imageGenerator.Generate(job);
-            IsSpinnerVisible = false;
-        }
     }
 }

@@ -1,6 +1,6 @@
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using Newtonsoft.Json;
 
 namespace Tricycle.UI.ViewModels
 {
@@ -13,9 +13,6 @@ namespace Tricycle.UI.ViewModels
         protected T Get<T>([CallerMemberName] string name = null) =>
             _values.TryGetValue(name, out var value) ? (T)value : default;
 
-        /// <summary>
-        /// Stores the value and raises PropertyChanged; returns false when it was already set.
-        /// </summary>
         protected bool Set<T>(T value, [CallerMemberName] string name = null)
         {
             if (_values.TryGetValue(name, out var old) && Equals(old, value))
@@ -32,6 +29,7 @@ namespace Tricycle.UI.ViewModels
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
     }
 
+    [JsonConverter(typeof(ListItemConverter))]
     public class ListItem
     {
         public ListItem(string name, object value = null)
@@ -44,5 +42,13 @@ namespace Tricycle.UI.ViewModels
         public object Value { get; }
 
         public override string ToString() => Name;
+    }
+
+    class ListItemConverter : JsonConverter<ListItem>
+    {
+        public override void WriteJson(JsonWriter writer, ListItem value, JsonSerializer serializer) => writer.WriteValue(value.Name);
+
+        public override ListItem ReadJson(JsonReader reader, Type type, ListItem value, bool hasValue, JsonSerializer serializer) =>
+            throw new NotSupportedException();
     }
 }

@@ -1,14 +1,8 @@
-using System.Collections.Generic;
-using System.Linq;
 using Xamarin.Forms;
 using Tricycle.UI.ViewModels;
 
 namespace Tricycle.UI.Views
 {
-    /// <summary>
-    /// A picker of list items shown by name, whose selection changes only when the user picks
-    /// or SelectedItem is set, not when its items are replaced.
-    /// </summary>
     public class BindablePicker : Picker
     {
         public static new readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(
@@ -48,15 +42,11 @@ namespace Tricycle.UI.Views
             var items = picker.ItemsSource ?? new ListItem[0];
 
             picker._isUpdating = true;
+            picker.Items.Clear();
 
-            if (!items.Select(i => i.Name).SequenceEqual(picker.Items))
+            foreach (var item in items)
             {
-                picker.Items.Clear();
-
-                foreach (var item in items)
-                {
-                    picker.Items.Add(item.Name);
-                }
+                picker.Items.Add(item.Name);
             }
 
             picker.SelectedIndex = items.IndexOf(picker.SelectedItem);

@@ -12,12 +12,9 @@ namespace Tricycle.UI.Views
             ControlTemplate = new ControlTemplate(() =>
             {
                 var title = new Label();
-                var frame = new Frame { HasShadow = false, Padding = 5, Content = new ContentPresenter() };
 
                 title.SetBinding(Label.TextProperty, new Binding(nameof(Title), source: RelativeBindingSource.TemplatedParent));
-                frame.SetDynamicResource(BackgroundColorProperty, "PanelBackgroundColor");
-                frame.SetDynamicResource(Frame.BorderColorProperty, "BorderColor");
-                return new StackLayout { Spacing = 2, Children = { title, frame } };
+                return new StackLayout { Children = { title, new Frame { Content = new ContentPresenter() } } };
             });
         }
 

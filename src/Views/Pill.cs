@@ -9,14 +9,8 @@ namespace Tricycle.UI.Views
 
         public Pill()
         {
-            var label = new Label { FontSize = 10, TextColor = Color.White };
-
-            label.SetBinding(Label.TextProperty, new Binding(nameof(Text), source: this));
-            BackgroundColor = Color.Gray;
-            CornerRadius = 6;
-            HasShadow = false;
-            Padding = new Thickness(6, 1);
-            Content = label;
+            Content = new Label();
+            Content.SetBinding(Label.TextProperty, new Binding(nameof(Text), source: this));
         }
 
         public string Text

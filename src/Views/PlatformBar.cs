@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -35,11 +34,11 @@ namespace Tricycle.UI.Views
             Bind(new ProgressBar { HorizontalOptions = LayoutOptions.FillAndExpand }, ProgressBar.ProgressProperty, nameof(Progress))
         };
 
-        protected void Show(params View[][] parts)
+        protected void Show(IEnumerable<View> views)
         {
             var bar = new StackLayout { Orientation = StackOrientation.Horizontal, Padding = 5 };
 
-            foreach (var view in parts.SelectMany(p => p))
+            foreach (var view in views)
             {
                 bar.Children.Add(view);
             }
@@ -70,20 +69,7 @@ namespace Tricycle.UI.Views
     {
         public MacTitleBar()
         {
-            var back = Bind(new Button { Text = "Back" }, IsVisibleProperty, nameof(IsBackVisible));
-
-            back.Clicked += (sender, args) =>
-            {
-                Element page = this;
-
-                while (!(page is Page))
-                {
-                    page = page.Parent;
-                }
-
-                ((Page)page).SendBackButtonPressed();
-            };
-            Show(new View[] { back }, Toolbar, StatusBar);
+            Show(Toolbar.Concat(StatusBar));
         }
     }
 }

@@ -1,11 +1,7 @@
-using System;
 using Xamarin.Forms;
 
 namespace Tricycle.UI.Views
 {
-    /// <summary>
-    /// A slider whose value snaps to StepCount equal steps between Minimum and Maximum, once StepCount is set.
-    /// </summary>
     public class SnappableSlider : Slider
     {
         public static readonly BindableProperty StepCountProperty = BindableProperty.Create(

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
 
@@ -16,7 +13,7 @@ namespace Tricycle.UI.Views
     {
         public VersionComparison Is { get; set; }
         public string Version { get; set; }
-        public object Value { get; set; }
+        public string Value { get; set; }
     }
 
     [ContentProperty(nameof(Versions))]
@@ -29,15 +26,9 @@ namespace Tricycle.UI.Views
         {
             var when = whenVersion.Versions.FirstOrDefault(w =>
                 (Environment.OSVersion.Version >= new Version(w.Version)) == (w.Is == VersionComparison.GreaterThanOrEqualTo));
+            var converter = Type.GetType(typeof(T).GetCustomAttribute<TypeConverterAttribute>().ConverterTypeName);
 
-            if (when == null || when.Value is T)
-            {
-                return when == null ? whenVersion.Default : (T)when.Value;
-            }
-
-            var converter = typeof(T).GetCustomAttribute<TypeConverterAttribute>().ConverterTypeName;
-
-            return (T)((TypeConverter)Activator.CreateInstance(Type.GetType(converter))).ConvertFromInvariantString((string)when.Value);
+            return when == null ? whenVersion.Default : (T)((TypeConverter)Activator.CreateInstance(converter)).ConvertFromInvariantString(when.Value);
         }
     }
 }

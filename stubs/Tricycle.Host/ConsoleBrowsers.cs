@@ -1,7 +1,5 @@
 // Stand-ins for the platform's open, save and folder dialogs: each prints what it asks and reads
 // the chosen path as the next input line; an empty line cancels.
-using System;
-using System.Threading.Tasks;
 using Tricycle.IO;
 
 namespace Tricycle.Host

@@ -1,10 +1,6 @@
 // Stand-in for Xamarin.Forms' WPF platform, which is not served here: it runs actions inline, gives
 // no timers or native sizes, and lets the pages that the host shows appear, disappear and raise alerts.
-using System;
-using System.IO;
 using System.Reflection;
-using System.Threading;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -18,9 +14,6 @@ namespace Tricycle.Host
             DependencyService.Register<ISystemResourcesProvider, PlatformServices>();
         }
 
-        /// <summary>
-        /// What the platform does when a page comes on screen: it renders it, so alerts go through.
-        /// </summary>
         public static void Show(Page page)
         {
             ((IVisualElementController)page).IsPlatformEnabled = true;

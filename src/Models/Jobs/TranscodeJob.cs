@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Tricycle.Models.Media;
 
 namespace Tricycle.Models.Jobs
