@@ -7,19 +7,18 @@ namespace Tricycle.UI.Pages
     public partial class ConfigPage : ContentPage
     {
         readonly IAppManager _appManager;
-        readonly ConfigViewModel _viewModel;
 
         public ConfigPage(IAppManager appManager)
         {
             InitializeComponent();
 
             _appManager = appManager;
-            BindingContext = _viewModel = AppState.IocContainer.GetInstance<ConfigViewModel>();
+            BindingContext = AppState.IocContainer.GetInstance<ConfigViewModel>();
         }
 
         protected override bool OnBackButtonPressed()
         {
-            _viewModel.Save();
+            ((ConfigViewModel)BindingContext).Save();
             _appManager.RaiseModalClosed();
             return true;
         }

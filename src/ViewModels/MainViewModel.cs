@@ -239,7 +239,7 @@ namespace Tricycle.UI.ViewModels
 
             LoadSource(hasVideo ? info : null);
             IsSpinnerVisible = false;
-            Status = string.Empty;
+            Status = null;
 
             if (!hasVideo)
             {
@@ -434,10 +434,7 @@ namespace Tricycle.UI.ViewModels
             SelectedCropOption = Select(CropOptions, template.SelectedCropOption);
             IsAutocropChecked = template.IsAutocropChecked && IsAutocropEnabled;
             SelectedAspectRatio = Select(AspectRatioOptions, template.SelectedAspectRatio);
-            CropTop = template.CropTop;
-            CropBottom = template.CropBottom;
-            CropLeft = template.CropLeft;
-            CropRight = template.CropRight;
+            (CropTop, CropBottom, CropLeft, CropRight) = (template.CropTop, template.CropBottom, template.CropLeft, template.CropRight);
             IsDenoiseChecked = template.IsDenoiseChecked;
             IsForcedSubtitlesChecked = template.IsForcedSubtitlesChecked && IsForcedSubtitlesEnabled;
 

@@ -7,9 +7,11 @@ namespace Tricycle.UI.ViewModels
     {
         public PreviewViewModel(IPreviewImageGenerator imageGenerator, TranscodeJob job)
         {
-            imageGenerator.Generate(job).ContinueWith(t => ImageFileName = t.Result);
+            IsSpinnerVisible = true;
+            imageGenerator.Generate(job).ContinueWith(t => (ImageFileName, IsSpinnerVisible) = (t.Result, false));
         }
 
         public string ImageFileName { get => Get<string>(); set => Set(value); }
+        public bool IsSpinnerVisible { get => Get<bool>(); set => Set(value); }
     }
 }

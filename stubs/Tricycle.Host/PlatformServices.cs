@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Forms' WPF platform, which is not served here: it runs actions inline, gives
-// no timers or native sizes, and lets the pages that the host shows appear, disappear and raise alerts.
+// Stand-in for Xamarin.Forms' WPF platform, which is not served here: it runs actions inline and
+// lets the pages the host shows appear and raise alerts.
 using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -28,7 +28,7 @@ namespace Tricycle.Host
         public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
         public string GetHash(string input) => throw new NotSupportedException();
         public string GetMD5Hash(string input) => throw new NotSupportedException();
-        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size == NamedSize.Micro ? 10 : 14;
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => 14;
         public Color GetNamedColor(string name) => Color.Default;
         public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         public Ticker CreateTicker() => throw new NotSupportedException();

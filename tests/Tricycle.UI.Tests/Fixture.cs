@@ -7,7 +7,6 @@ using Xunit;
 
 namespace Tricycle.UI.Tests
 {
-    // Starts the app as the host does, with settings in a new folder; the clip is letterboxed 1080p.
     static class Fixture
     {
         public static readonly string Folder = Path.Combine(Path.GetTempPath(), "tricycle-tests-" + Guid.NewGuid());

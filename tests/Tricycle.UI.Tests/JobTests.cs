@@ -23,8 +23,7 @@ namespace Tricycle.UI.Tests
             Assert.Equal(("0:00:02", true), (viewModel.SourceDuration, viewModel.IsAutocropChecked));
             Assert.Contains("720p", viewModel.SizeOptions.Select(o => o.Name));
             Assert.Equal("1: Unknown SUBRIP", viewModel.SubtitleOptions[1].Name);
-            Assert.Equal("1: Unknown AAC (2 ch)", viewModel.AudioOutputs[0].SelectedTrack.Name);
-            Assert.Equal(("Surround 5.1", 3), (output.SelectedMixdown.Name, viewModel.AudioOutputs.Count));
+            Assert.Equal(("1: Unknown AAC (2 ch)", "Surround 5.1", 3), (viewModel.AudioOutputs[0].SelectedTrack.Name, output.SelectedMixdown.Name, viewModel.AudioOutputs.Count));
             Assert.EndsWith("clip.mkv", viewModel.DestinationName);
 
             Fixture.Run(viewModel.SourceSelectCommand, Path.Combine(Fixture.Folder, "subs.srt"));
