@@ -284,7 +284,6 @@ namespace Tricycle.UI.ViewModels
             }
 
             ApplyConfig();
-
             UpdateEnabled();
         }
 
