@@ -36,18 +36,18 @@ namespace Tricycle.UI.Pages
             InitializeComponent();
 
             _viewModel = new MainViewModel(
-                Models.AppState.IocContainer.GetInstance<IFileBrowser>(),
-                Models.AppState.IocContainer.GetInstance<IMediaInspector>(),
-                Models.AppState.IocContainer.GetInstance<IMediaTranscoder>(),
-                Models.AppState.IocContainer.GetInstance<ICropDetector>(),
-                Models.AppState.IocContainer.GetInstance<IInterlaceDetector>(),
-                Models.AppState.IocContainer.GetInstance<ITranscodeCalculator>(),
-                Models.AppState.IocContainer.GetInstance<IFileSystem>(),
-                Models.AppState.IocContainer.GetInstance<IDevice>(),
+                AppState.IocContainer.GetInstance<IFileBrowser>(),
+                AppState.IocContainer.GetInstance<IMediaInspector>(),
+                AppState.IocContainer.GetInstance<IMediaTranscoder>(),
+                AppState.IocContainer.GetInstance<ICropDetector>(),
+                AppState.IocContainer.GetInstance<IInterlaceDetector>(),
+                AppState.IocContainer.GetInstance<ITranscodeCalculator>(),
+                AppState.IocContainer.GetInstance<IFileSystem>(),
+                AppState.IocContainer.GetInstance<IDevice>(),
                 appManager,
-                Models.AppState.IocContainer.GetInstance<IConfigManager<TricycleConfig>>(),
-                Models.AppState.IocContainer.GetInstance<IConfigManager<Dictionary<string, JobTemplate>>>(),
-                Models.AppState.IocContainer.GetInstance<ILanguageService>(),
+                AppState.IocContainer.GetInstance<IConfigManager<TricycleConfig>>(),
+                AppState.IocContainer.GetInstance<IConfigManager<Dictionary<string, JobTemplate>>>(),
+                AppState.IocContainer.GetInstance<ILanguageService>(),
                 AppState.DefaultDestinationDirectory
             );
             // Must follow InitializeComponent and the view model's construction, so the XAML

@@ -95,7 +95,7 @@ namespace Tricycle.UI.Tests
             var templates = File.ReadAllText(Path.Combine(Fixture.Folder, "templates.json"));
 
             Assert.Equal(new[] { "16:9", "4:3", "2.39:1", "incomplete", null }, rows.Select(r => r.Name));
-            Assert.Equal(new[] { "16:9", "4:3", "2.39:1" }, Models.AppState.IocContainer.GetInstance<IConfigManager<TricycleConfig>>().Config.AspectRatioPresets.Keys);
+            Assert.Equal(new[] { "16:9", "4:3", "2.39:1" }, AppState.IocContainer.GetInstance<IConfigManager<TricycleConfig>>().Config.AspectRatioPresets.Keys);
             Assert.True(templates.Contains("\"C\"") && !templates.Contains("\"B\""));
         }
     }
